@@ -231,6 +231,7 @@ public class GameController : MonoBehaviour
     /// Each call adds one hazard per sharp and ground wave and lengthens the sharp wave gap by 0.5.
     /// </summary>
     public void increaseHazardDifficulty() {
+        difficultyLevel += 1;
         sH.hazardCount += 1;
         sH.waveWait += 0.5f;
         gH.hazardCount += 1;

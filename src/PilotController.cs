@@ -88,11 +88,9 @@ public class PilotController : MonoBehaviour
 			}
 
 			//horizontal axis
-			if (Input.GetKey (KeyCode.A) && currHorSpeed < maxHorSpeed) {
-				// The speed checks run against the sign each key moves, so the caps do not hold
-				// the same way for both keys.
+			if (Input.GetKey (KeyCode.A) && currHorSpeed > -maxHorSpeed) {
 				currHorSpeed -= horAcc * Time.deltaTime;
-			} else if (Input.GetKey (KeyCode.D) && currHorSpeed > -maxHorSpeed) {
+			} else if (Input.GetKey (KeyCode.D) && currHorSpeed < maxHorSpeed) {
 				currHorSpeed += horAcc * Time.deltaTime;
 			} else if (currHorSpeed > horDec * Time.deltaTime) {
 				currHorSpeed -= horDec * Time.deltaTime;
