@@ -12,9 +12,9 @@ public class BounceInPlace: MonoBehaviour
 
 	void Update()
 	{
-		// Speed flips once the object passes either edge of the band, giving a back-and-forth
-		// around the start.
-		if (gameObject.transform.position.z >= (startingZ + variance) || gameObject.transform.position.z <= (startingZ - variance)) {
+		// Speed flips once the object passes either edge of the band while still heading outward,
+		// giving a back-and-forth around the start.
+		if ((gameObject.transform.position.z >= (startingZ + variance) && zSpeed > 0) || (gameObject.transform.position.z <= (startingZ - variance) && zSpeed < 0)) {
 			zSpeed = zSpeed * -1f;
 		}
 

@@ -282,8 +282,8 @@ public class GameController : MonoBehaviour
     }
 
     public void updateHighScore() {
-        // The file must hold one integer; a missing file or other content throws here.
-        int hs = int.Parse (System.IO.File.ReadAllText ("Assets/Other/HighScore.txt"));
+        // The file must hold one integer; other content throws here. A missing file counts as 0.
+        int hs = System.IO.File.Exists ("Assets/Other/HighScore.txt") ? int.Parse (System.IO.File.ReadAllText ("Assets/Other/HighScore.txt")) : 0;
         if (score > hs) {
             System.IO.File.WriteAllText ("Assets/Other/HighScore.txt", "" + score);
         }

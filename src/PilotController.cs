@@ -61,6 +61,8 @@ public class PilotController : MonoBehaviour
 			// moment.
 			if (dropCalculated) {
 				dropCalculated = false;
+				// The last problem's key listener ends with it.
+				StopAllCoroutines ();
 			}
 			if (simpleControls) {
 				float horMove = Input.GetAxis ("Horizontal");

@@ -47,7 +47,7 @@ public class TitleController : MonoBehaviour
         }
     }
     private void fetchAndDisplayHighScore(){
-        // Throws if the file is absent, which stops the rest of Start.
-        highScoreText.text = "Current Best: " + File.ReadAllText("Assets/Other/HighScore.txt");
+        // A first run has no file yet: the best score is then 0.
+        highScoreText.text = "Current Best: " + (File.Exists("Assets/Other/HighScore.txt") ? File.ReadAllText("Assets/Other/HighScore.txt") : "0");
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -63,6 +64,11 @@ public class GameTests : IDisposable
     [Fact]
     public void TitleShowsTheBestScoreAndStartsSoloOrCoop()
     {
+        File.Delete(HighScore);
+        SceneManager.LoadScene("Title");
+        Run(1);
+        Assert.Contains("High Score Text: Current Best: 0", Printed);
+        Assert.Contains("Control Text: Movement", Printed);
         File.WriteAllText(HighScore, "42");
         foreach ((KeyCode key, bool coop, float dropDownTime) in new[] { (KeyCode.Alpha1, false, 90f), (KeyCode.Alpha2, true, 60f) })
         {
@@ -171,6 +177,12 @@ public class GameTests : IDisposable
         float[] heights = Enumerable.Range(0, 200).Select(_ => { Run(1); return balloon.position.z; }).ToArray();
         Assert.InRange(heights.Max(), 0.98f, 1.04f);
         Assert.InRange(heights.Min(), -1.04f, -0.98f);
+        // Above the physics rate, Update runs twice while the body sits past the edge.
+        BounceInPlace bounce = balloon.GetComponent<BounceInPlace>();
+        balloon.position = new Vector3(0, 0, 1.02f);
+        bounce.zSpeed = 1;
+        for (int i = 0; i < 2; i++) typeof(BounceInPlace).GetMethod("Update", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(bounce, null);
+        Assert.Equal(-1, bounce.zSpeed);
     }
 
     [Fact]
@@ -292,6 +304,7 @@ public class GameTests : IDisposable
     [Fact]
     public void GameOverKeepsTheBestScoreAndOffersRestartOrTitle()
     {
+        File.Delete(HighScore);
         Load("Main");
         Run(1);
         GameController controller = Find<GameController>("GameController");
