@@ -221,12 +221,12 @@ public class RandomProblemGenerator : MonoBehaviour
         }
         // Drawing from a copy and removing each pick guarantees no key repeats and leaves keyList
         // untouched.
-        List<KeyCode> usedKeys = new List<KeyCode>(keyList);
+        List<KeyCode> remainingKeys = new List<KeyCode>(keyList);
         KeyCode[] options = new KeyCode[length];
         for (int i = 0; i < length; i++){
-            int index = UnityEngine.Random.Range(0, usedKeys.Count);
-            options[i] = usedKeys[index];
-            usedKeys.RemoveAt(index);
+            int index = UnityEngine.Random.Range(0, remainingKeys.Count);
+            options[i] = remainingKeys[index];
+            remainingKeys.RemoveAt(index);
         }
         return options;
     }
@@ -334,11 +334,11 @@ public class RandomProblemGenerator : MonoBehaviour
     /// Finds the game controller.
     /// </summary>
     public void findGameController(){
-        GameObject temp = GameObject.FindWithTag("GameController");
+        GameObject gameControllerObject = GameObject.FindWithTag("GameController");
         // When the tag is missing the field stays null and Update throws on first use.
-        if (temp != null){
-            gameController = temp.GetComponent<GameController>();
-        } else if (temp == null){
+        if (gameControllerObject != null){
+            gameController = gameControllerObject.GetComponent<GameController>();
+        } else if (gameControllerObject == null){
             Debug.Log("Cannot find 'GameController' script");
         }
     }
@@ -346,12 +346,12 @@ public class RandomProblemGenerator : MonoBehaviour
     /// Finds the player controller.
     /// </summary>
     public void findPilotController(){
-        GameObject temp = GameObject.FindWithTag("Player");
+        GameObject playerObject = GameObject.FindWithTag("Player");
         // When the tag is missing the field stays null and GenerateProblem throws when it sets
         // problemState.
-        if (temp != null){
-            pilotController = temp.GetComponent<PilotController>();
-        } else if (temp == null){
+        if (playerObject != null){
+            pilotController = playerObject.GetComponent<PilotController>();
+        } else if (playerObject == null){
             Debug.Log("Cannot find 'PilotController' script");
         }
     }
