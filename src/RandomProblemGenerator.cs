@@ -297,8 +297,8 @@ public class RandomProblemGenerator : MonoBehaviour
     /// </summary>
     /// <returns>The ordering.</returns>
     public string randomOrdering(){
-        // Relies on exactly three entries in ordersWithVerbs; the int Range excludes 3.
-        return ordersWithVerbs.Keys.ToArray()[UnityEngine.Random.Range(0, 3)];
+        // The int Range excludes its upper bound, so every entry can be drawn.
+        return ordersWithVerbs.Keys.ToArray()[UnityEngine.Random.Range(0, ordersWithVerbs.Count)];
     }
 
     /// <summary>
