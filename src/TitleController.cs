@@ -23,12 +23,12 @@ public class TitleController : MonoBehaviour
         {
             // The player count is passed to the next scene through this file; the path is relative
             // to the working directory and the write happens before the load.
-            File.WriteAllText("Assets/Other/PlayerCount.txt", string.Empty + 1);
+            File.WriteAllText("Assets/Other/PlayerCount.txt", "1");
             SceneManager.LoadScene("Main");
         }
         else if (Input.GetKeyDown(KeyCode.Alpha2))
         {
-            File.WriteAllText("Assets/Other/PlayerCount.txt", string.Empty + 2);
+            File.WriteAllText("Assets/Other/PlayerCount.txt", "2");
             SceneManager.LoadScene("Main");
         }
 
