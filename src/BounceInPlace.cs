@@ -19,7 +19,7 @@ public class BounceInPlace: MonoBehaviour
 		}
 
 		// Velocity is rewritten every frame, so only z ever moves.
-		GetComponent<Rigidbody> ().velocity = new Vector3 (0, 0, 1f * zSpeed);
+		GetComponent<Rigidbody> ().velocity = new Vector3 (0, 0, zSpeed);
     }
 
 }

@@ -13,9 +13,9 @@ public class XZMover : MonoBehaviour
     {
         // Only the starting velocity is set; later physics forces may change it. Y is always zero.
         GetComponent<Rigidbody>().velocity = new Vector3(
-            1 * xSpeed,
+            xSpeed,
             0,
-            1 * zSpeed
+            zSpeed
         );
 
     }
